@@ -13,6 +13,7 @@ using Label = System.Reflection.Emit.Label;
 using TaleWorlds.Library;
 
 namespace FixedLauncher {
+	[HarmonyPatch(typeof(ModuleInfo), nameof(ModuleInfo.Load))]
 	public static class ModuleLoadPatch {
 		public static Dictionary<string, List<string>> LoadAfter { get; } = new Dictionary<string,List<string>>();
 		
